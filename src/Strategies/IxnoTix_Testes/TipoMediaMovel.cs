@@ -1,0 +1,24 @@
+#region Using declarations
+using System;
+#endregion
+
+namespace NinjaTrader.NinjaScript.Strategies.IxnoTix_Testes
+{
+    /// <summary>
+    /// MEDIAS MOVEIS
+    /// TIPO DE MEDIA MOVEL
+    /// </summary>
+    public enum TipoMediaMovel
+    {
+        // Enum, usado para fazer a seleçao do tipo de Media
+        SMA,
+        /// <summary>
+        /// Saved settings may hold these names or their positions, so append new kinds rather than
+        /// reorder.
+        /// </summary>
+        EMA,
+        WMA,
+        HMA,
+        TEMA
+    }
+}
