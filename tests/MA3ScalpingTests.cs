@@ -148,15 +148,20 @@ public class MA3ScalpingTests
 		Assert.Equal("Orange", strategy.CorMaRapidaSerialize);
 	}
 
-	[Fact]
-	public void BreakEvenMovesTheStopAndThatExitCountsAsAStop()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void BreakEvenMovesTheStopAndThatExitCountsAsAStop(bool mirror)
 	{
 		// Fill at 113, target 119: 50% of the way is 116; the stop moves to 113 + 4 x 0.25 = 114.
-		string output = Run(s => { s.UsarBreakEven = true; s.PercentualAtivaBreakEven = 50; s.TicksBreakEven = 4; }, false,
-			Setup.Append(Fill).Append("113 115 112 114").Append("114 117 113 116").Append("115 115.5 113 113.5").ToArray());
+		Action<MA3Scalping> settings = s => { s.UsarBreakEven = true; s.PercentualAtivaBreakEven = 50; s.TicksBreakEven = 4; };
+		string output = Run(settings, mirror, Setup.Append(Fill).Append("113 115 112 114").Append("114 117 113 116").Append("115 115.5 113 113.5").ToArray());
+		// The trigger bar closes back under 114: the stop waits for a close beyond it, and the target is hit.
+		string closedBack = Run(settings, mirror, Setup.Append(Fill).Append("114 117 113 113.75").Append("113.5 118 113 117").Append("117 120 116 119").ToArray());
 
-		Assert.Equal(1, Count(output, "BREAK-EVEN ATIVADO LONG: Novo Stop=114"));
+		Assert.Equal(1, Count(output, "BREAK-EVEN ATIVADO " + (mirror ? "SHORT: Novo Stop=106" : "LONG: Novo Stop=114")));
 		Assert.Contains("TRADE #1 | Resultado: $50.00 | PnL Dia: $50.00 | Stops: 1/", output);
+		Assert.Contains("TRADE #1 | Resultado: $300.00 | PnL Dia: $300.00 | Stops: 0/∞ | Wins: 1", closedBack);
 	}
 
 	[Fact]

@@ -567,13 +567,12 @@ namespace NinjaTrader.NinjaScript.Strategies.IxnoTix_Testes
 				// Calcula percentual do caminho
 				double distanciaPercorrida = (alvoPrecoLong - precoEntradaReal) * (PercentualAtivaBreakEven / 100.0);
 				double precoGatilho = precoEntradaReal + distanciaPercorrida;
+				// Move stop para entrada + X ticks
+				double novoStop = precoEntradaReal + (TicksBreakEven * TickSize);
 				
-				// Se o preço atingiu o gatilho
-				if (High[0] >= precoGatilho)
+				// Se o preço atingiu o gatilho e fechou acima do novo stop
+				if (High[0] >= precoGatilho && Close[0] > novoStop)
 				{
-					// Move stop para entrada + X ticks
-					double novoStop = precoEntradaReal + (TicksBreakEven * TickSize);
-					
 					// Re-issuing SetStopLoss with the same signal name moves the existing stop for
 					// that entry.
 					SetStopLoss("CompraMA3", CalculationMode.Price, novoStop, false);
@@ -589,13 +588,12 @@ namespace NinjaTrader.NinjaScript.Strategies.IxnoTix_Testes
 				// Calcula percentual do caminho (invertido para SHORT)
 				double distanciaPercorrida = (precoEntradaReal - alvoPrecoShort) * (PercentualAtivaBreakEven / 100.0);
 				double precoGatilho = precoEntradaReal - distanciaPercorrida;
+				// Move stop para entrada - X ticks (SHORT)
+				double novoStop = precoEntradaReal - (TicksBreakEven * TickSize);
 				
-				// Se o preço atingiu o gatilho (preço caiu)
-				if (Low[0] <= precoGatilho)
+				// Se o preço atingiu o gatilho (preço caiu) e fechou abaixo do novo stop
+				if (Low[0] <= precoGatilho && Close[0] < novoStop)
 				{
-					// Move stop para entrada - X ticks (SHORT)
-					double novoStop = precoEntradaReal - (TicksBreakEven * TickSize);
-					
 					SetStopLoss("VendaMA3", CalculationMode.Price, novoStop, false);
 					breakEvenAtivadoShort = true;
 					
